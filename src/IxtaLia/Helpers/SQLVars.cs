@@ -1,0 +1,8 @@
+namespace IxtaLia
+{
+    class SQLVars
+    {
+        public static string dbConnectString;
+        public static string fieldID;
+    }
+}
