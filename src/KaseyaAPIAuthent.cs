@@ -71,7 +71,7 @@ namespace IxtaLia
 				)).Result;
 				getStatusCode = GetAuthentResponse.StatusCode.ToString();
 				LogCOM("StatusCode : " + (int)GetAuthentResponse.StatusCode + " " + getStatusCode, "RESULT");
-				if (getStatusCode.Contains("BadRequest"))
+				if (!GetAuthentResponse.IsSuccessStatusCode)
 				{
 					LogCOM("bad authent request to " + renvitecUrl + " halting process", "ERROR");
 					CmdPAUSE();
@@ -158,7 +158,7 @@ namespace IxtaLia
 				byte[] Digits = new Byte[numberOfDigits*2];
 				RNG.GetNonZeroBytes(Digits);
 				string result = "";
-				for (int i=0; i<numberOfDigits; i++)
+				for (int i=0; i<Digits.Length; i++)
 				{
 					result += Digits[i].ToString();
 				}

@@ -104,7 +104,7 @@ namespace IxtaLia
 					// Deserialize our API result string into our class properties
 					KaseyaAPIMapping.GetAgentsRootObject APIResult = JsonConvert.DeserializeObject<KaseyaAPIMapping.GetAgentsRootObject>(APIResult_ToString);
 					
-					if (APIResult.TotalRecords != "0")
+					if (GetAgentsResponse.IsSuccessStatusCode && APIResult.TotalRecords != "0")
 					{
 						// loop through each agent object and grab the values
 						foreach (var myVariable in APIResult.Result)
@@ -126,8 +126,11 @@ namespace IxtaLia
 								{
 									// we can get orgName without having to capture orgRef
 									GetOrgName(OrgId);
-									// update the custom field
-									UpdateCustomFieldValue(AgentGuid, cf_orgName, OrgName);
+									// update the custom field, unless the lookup failed
+									if (OrgName != null)
+									{
+										UpdateCustomFieldValue(AgentGuid, cf_orgName, OrgName);
+									}
 								}
 
 								ResultNumber = ResultNumber = ResultNumber + 1;
@@ -153,6 +156,8 @@ namespace IxtaLia
 		public static void GetOrgName(string orgId)
 		{
 			// we query the orgId value to get the orgName rather than the orgRef
+			// clear the last agent's name so a failed lookup leaves none
+			OrgName = null;
 			using (var myClient = new HttpClient())
 			{
 				myClient.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", renvitecTokenAuth1);
@@ -214,6 +219,10 @@ namespace IxtaLia
 
 				// Serialize our API result json into a string to get returned values
 				var UpdateCustomFields_APIResult_ToString = UpdateCustomFieldsResponse.Content.ReadAsStringAsync().Result;
+				if (!UpdateCustomFieldsResponse.IsSuccessStatusCode)
+				{
+					LogCOM("custom field update failed: " + (int)UpdateCustomFieldsResponse.StatusCode + " " + UpdateCustomFields_APIResult_ToString, "ERROR");
+				}
 				
 			}
 		}

@@ -29,7 +29,7 @@ namespace IxtaLia
                 bool hideNext = false;
                 foreach (string a in args)
                 {
-                    argsString += hideNext ? "*************" : a;
+                    argsString += (hideNext ? "*************" : a) + " ";
                     hideNext = a == "-password";
                 }
                 CoreLibrary.LogCOM(argsString,"RESULTX");
@@ -124,7 +124,7 @@ namespace IxtaLia
                 exeHelpReturn = exeHelpReturn + "  -" + p.pramName + ": \t" + p.pramWarning + " \n";
             }
             CoreLibrary.LogCOM(exeHelpReturn, "RESULTX");
-            Environment.Exit(0);
+            Environment.Exit(ParamVars.paramGood ? 0 : 1);
         }
     }
 }

@@ -15,6 +15,7 @@ namespace IxtaLia.Tests
         static readonly string[] OrgNames = { "Atlantis Dental Group", "Brisa Logistics", "Cobalt Legal" };
         const int AgentCount = 150;
         const string NeverCheckedIn = "agent-077";
+        const string UnknownOrg = "agent-100";
 
         // starts the Kaseya stand-in on a free loopback port with 150 agents over three organisations
         static (Process Stub, string Url, ConcurrentQueue<string> Output) StartStub()
@@ -24,6 +25,7 @@ namespace IxtaLia.Tests
             {
                 var agent = new JsonObject { ["AgentId"] = $"agent-{i:000}", ["AgentName"] = $"pc-{i:000}", ["OrgId"] = $"org-{i % 3}", ["MachineGroup"] = $"root.group{i % 7}" };
                 if (agent["AgentId"].ToString() != NeverCheckedIn) agent["FirstCheckIn"] = "2026-01-05T08:00:00";
+                if (agent["AgentId"].ToString() == UnknownOrg) agent["OrgId"] = "org-gone";
                 agents.Add(agent);
             }
             var orgs = new JsonArray(OrgNames.Select((name, i) => (JsonNode)new JsonObject { ["OrgId"] = $"org-{i}", ["OrgName"] = name, ["OrgRef"] = $"ref{i}" }).ToArray());
@@ -62,11 +64,11 @@ namespace IxtaLia.Tests
             var written = StopStub(stub, output);
             string log = File.ReadAllText(ProgramRun.LogFile);
 
-            Assert.Equal(AgentCount - 1, written.Length);
+            Assert.Equal(AgentCount - 2, written.Length);
             for (int i = 0; i < AgentCount; i++)
             {
                 string id = $"agent-{i:000}";
-                if (id == NeverCheckedIn)
+                if (id == NeverCheckedIn || id == UnknownOrg)
                     Assert.DoesNotContain(written, line => line.StartsWith($"agent {id}:"));
                 else
                     Assert.Contains($"agent {id}: xPVAL Org Name = {OrgNames[i % 3]}", written);
@@ -74,19 +76,24 @@ namespace IxtaLia.Tests
             Assert.Contains("inside API pagination loop. iteration: 1", log);
             Assert.Contains("inside API pagination loop. iteration: 2", log);
             Assert.DoesNotContain("iteration: 3", log);
+            Assert.Contains("[ERROR] orgId API request status not OK", log);
         }
 
-        [Fact]
-        public void WrongPasswordHaltsBeforeAnyWrite()
+        // a wrong password is answered 400, a URL with a wrong path 401
+        [Theory]
+        [InlineData("not-the-password", "", "400 BadRequest")]
+        [InlineData("Renvitec-2026", "/vsa", "401 Unauthorized")]
+        public void FailedSignInHaltsBeforeAnyWrite(string password, string path, string status)
         {
             ProgramRun.Clean();
-            var (stub, url, output) = StartStub();
-            var (exitCode, _) = ProgramRun.Run("-user", "kadmin", "-password", "not-the-password", "-url", url);
+            var (stub, stubUrl, output) = StartStub();
+            string url = stubUrl + path;
+            var (exitCode, _) = ProgramRun.Run("-user", "kadmin", "-password", password, "-url", url);
             var written = StopStub(stub, output);
             string log = File.ReadAllText(ProgramRun.LogFile);
 
             Assert.Equal(0, exitCode);
-            Assert.Contains("StatusCode : 400 BadRequest", log);
+            Assert.Contains("StatusCode : " + status, log);
             Assert.Contains($"[ERROR] bad authent request to {url} halting process", log);
             Assert.DoesNotContain("getting agents", log);
             Assert.Empty(written);

@@ -14,7 +14,7 @@ namespace IxtaLia.Tests
             var (exitCode, output) = ProgramRun.Run("-user", "kadmin", "-password", "Tr0ub4dor&3");
             string log = File.ReadAllText(ProgramRun.LogFile);
 
-            Assert.Equal(0, exitCode);
+            Assert.Equal(1, exitCode);
             Assert.Contains("[ERROR] url: FAILED TO GET ITEM", log);
             Assert.Contains("[SET] password: *************", log);
             Assert.DoesNotContain("Tr0ub4dor", log);

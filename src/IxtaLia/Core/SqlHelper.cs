@@ -7,7 +7,7 @@ using System.Security.Cryptography;
 
 namespace IxtaLia
 {
-    class ZaldatixDBConnectionLibrary
+    class ZaldatixDBConnectionLibrary : IDisposable
     {
         private bool useMySqlNotSQL;
         public ZaldatixDBConnectionLibrary(string UserId, string UserPassword, string Server, string Database, bool UseMySqlNotSQL = false)
@@ -30,10 +30,10 @@ namespace IxtaLia
         }
 
         private SqlConnection _con;
-        private static string userid;
-        private static string userpassword;
-        private static string server = "";
-        private static string database = "";
+        private string userid;
+        private string userpassword;
+        private string server = "";
+        private string database = "";
 
         public SqlCommand _cmd;
         private SqlDataAdapter _adpt;
@@ -61,11 +61,11 @@ namespace IxtaLia
             {
                 if (ColumnsToInsert.Length - 1 > i)
                 {
-                    coloumnstring = coloumnstring + " `" + columnName + "`, ";
+                    coloumnstring = coloumnstring + " [" + columnName + "], ";
                 }
                 else
                 {
-                    coloumnstring = coloumnstring + " `" + columnName + "` )";
+                    coloumnstring = coloumnstring + " [" + columnName + "] )";
                 }
                 i += 1;
             }
@@ -99,11 +99,11 @@ namespace IxtaLia
             {
                 if (ColumnsToSelect.Length - 1 > i)
                 {
-                    coloumnstring = coloumnstring + " `" + columnName + "`, ";
+                    coloumnstring = coloumnstring + " [" + columnName + "], ";
                 }
                 else
                 {
-                    coloumnstring = coloumnstring + " `" + columnName + "` ";
+                    coloumnstring = coloumnstring + " [" + columnName + "] ";
                 }
                 i += 1;
             }
@@ -138,6 +138,12 @@ namespace IxtaLia
             {
                 _cmd.ExecuteNonQuery();
             }
+        }
+
+        // close the connection the constructor opened
+        public void Dispose()
+        {
+            _con?.Dispose();
         }
 
         public static class kaseyaSQL
@@ -201,7 +207,7 @@ namespace IxtaLia
 						                )WITH (PAD_INDEX = OFF, STATISTICS_NORECOMPUTE = OFF, IGNORE_DUP_KEY = OFF, ALLOW_ROW_LOCKS = ON, ALLOW_PAGE_LOCKS = ON) ON [PRIMARY]
 						                ) ON [PRIMARY]";
 
-                ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
+                using ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
                 zaldatixQuery.SqlQuery(wholeQuery);
                 zaldatixQuery.NonQueryEx();
             }
@@ -274,7 +280,7 @@ namespace IxtaLia
                 	END
                 Print @newAppSessionId
                 END;";
-                ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
+                using ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
                 zaldatixQuery.SqlQuery(wholeQuery);
                 zaldatixQuery._cmd.Parameters.AddWithValue("@adminForLog", (object)AdminForLog ?? string.Empty);
                 zaldatixQuery.NonQueryEx();
@@ -289,7 +295,7 @@ namespace IxtaLia
 								@newMachGroup=@newMachGroupExec,
 								@newMachGroupName=@newMachGroupNameExec,
 								@partitionId=1";
-                ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
+                using ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
                 zaldatixQuery.SqlQuery(wholeQuery);
                 zaldatixQuery._cmd.Parameters.AddWithValue("@newNameExec", (object)newNameExec ?? string.Empty);
                 zaldatixQuery._cmd.Parameters.AddWithValue("@agentGuidExec", (object)agentGuidExec ?? string.Empty);
@@ -334,7 +340,7 @@ namespace IxtaLia
 								WHERE ksubscribers.dbo.vAgents_AgentStatus.firstCheckin IS NOT NULL
 								ORDER BY OrgID";
 
-                ZaldatixDBConnectionLibrary myQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
+                using ZaldatixDBConnectionLibrary myQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
                 myQuery.SqlQuery(wholeQuery);
                 DataTable preFinalTable = myQuery.QueryEx();
                 return preFinalTable;
@@ -376,7 +382,7 @@ namespace IxtaLia
 								WHERE ksubscribers.dbo.vAgents_AgentStatus.firstCheckin IS NOT NULL AND OrgID LIKE @ordIDFilter
 								ORDER BY OrgID";
 
-                ZaldatixDBConnectionLibrary myQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
+                using ZaldatixDBConnectionLibrary myQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
                 myQuery.SqlQuery(wholeQuery);
                 myQuery._cmd.Parameters.AddWithValue("@ordIDFilter", (object)ordIDFilter ?? string.Empty);
                 DataTable preFinalTable = myQuery.QueryEx();
@@ -407,7 +413,7 @@ namespace IxtaLia
 									LEFT JOIN dbo.machGroup AS mgParent ON mgParent.machGroupGuid = machGroup.parentGroupGuid
 									ORDER BY org.ref";
 
-                ZaldatixDBConnectionLibrary myQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
+                using ZaldatixDBConnectionLibrary myQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
                 myQuery.SqlQuery(wholeQuery);
                 DataTable preFinalTable = myQuery.QueryEx();
                 List<sqlGetHolyGrailInfoReturn> queryReturnFinal = new List<sqlGetHolyGrailInfoReturn>();
@@ -431,7 +437,7 @@ namespace IxtaLia
                 {
                     wholeQuery = @"exec [dbo].[sp_AddOrgMachGroup] @PARTITIONID=1,@orgName=@orgNameValue,@groupName=@groupNameValue,@parentName=@parentNameValue,@appSessionId=@appSessionIdValue";
                 }
-                ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
+                using ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
                 zaldatixQuery.SqlQuery(wholeQuery);
                 zaldatixQuery._cmd.Parameters.AddWithValue("@orgNameValue", (object)orgName ?? string.Empty);
                 zaldatixQuery._cmd.Parameters.AddWithValue("@groupNameValue", (object)groupNameToBeMade ?? string.Empty);
@@ -445,7 +451,7 @@ namespace IxtaLia
 
             public static void writeSqlLog(sqlLogObject logToWrite)
             {
-                ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
+                using ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
 
                 string wholeQuery = @"
                                            SELECT 
@@ -508,7 +514,7 @@ namespace IxtaLia
             {
                 List<sqlLogObject> logShadowCopies = new List<sqlLogObject>();
 
-                ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
+                using ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
 
                 string wholeQuery = @"
                                            SELECT 
@@ -536,7 +542,7 @@ namespace IxtaLia
             {
                 List<sqlLogObject> logShadowCopies = new List<sqlLogObject>();
 
-                ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
+                using ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
 
                 string wholeQuery = @"
                                            DELETE FROM 
@@ -552,7 +558,7 @@ namespace IxtaLia
             {
                 List<orgListReturn> logShadowCopies = new List<orgListReturn>();
 
-                ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
+                using ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
 
                 string wholeQuery = @"
                                            SELECT Distinct

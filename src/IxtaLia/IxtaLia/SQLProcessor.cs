@@ -60,7 +60,7 @@ namespace IxtaLia
             // create SQL query
             querySQL = @"
 				SELECT id FROM ksubscribers.dbo.auditRsltManualFields
-				WHERE fieldName LIKE '%' + @fieldName + '%'
+				WHERE fieldName = @fieldName
 			";
 
             // declare SQL connection

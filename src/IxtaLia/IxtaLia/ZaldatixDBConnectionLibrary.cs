@@ -1,3 +1,4 @@
+using System;
 using System.Data;
 using System.Data.SqlClient;
 using MySql.Data;
@@ -8,12 +9,12 @@ using MySql.Data.MySqlClient;
 
 namespace IxtaLia.gen
 {
-    class ZaldatixDBConnectionLibrary
+    class ZaldatixDBConnectionLibrary : IDisposable
     {
         bool useMySqlNotSQL;
-        static string server = "203.0.113.2", database = "identityserver4";
-        static string userid;
-        static string userpassword;
+        string server = "203.0.113.2", database = "identityserver4";
+        string userid;
+        string userpassword;
         MySqlConnection _mycon;
         public MySqlCommand _mycmd;
         MySqlDataAdapter _myadpt;
@@ -65,11 +66,11 @@ namespace IxtaLia.gen
 
                 if (ColumnsToInsert.Length - 1 > counter)
                 {
-                    ColText += " `" + item + "`, ";
+                    ColText += " " + QuoteName(item) + ", ";
                 }
                 else
                 {
-                    ColText += " `" + item + "` )";
+                    ColText += " " + QuoteName(item) + " )";
                 }
                 counter++;
             }
@@ -106,11 +107,11 @@ namespace IxtaLia.gen
             {             
                 if (ColumnsToSelect.Length - 1 > counter)
                 {
-                    columns += " `" + item + "`, ";
+                    columns += " " + QuoteName(item) + ", ";
                 }
                 else
                 {
-                    columns += " `" + item + "` ";
+                    columns += " " + QuoteName(item) + " ";
                 }
                 counter++;
             }
@@ -118,6 +119,12 @@ namespace IxtaLia.gen
             TEXT = TEXT + columns + "FROM " + TableName + " " + EntireWhereStatement;
 
             return TEXT;
+        }
+
+        // backticks quote a name on MySQL, brackets on SQL Server
+        string QuoteName(string name)
+        {
+            return useMySqlNotSQL ? "`" + name + "`" : "[" + name + "]";
         }
 
         public DataTable QueryEx()
@@ -152,6 +159,13 @@ namespace IxtaLia.gen
                 _cmd.ExecuteNonQuery();
             }
 
+        }
+
+        // close the connection the constructor opened
+        public void Dispose()
+        {
+            _mycon?.Dispose();
+            _con?.Dispose();
         }
 
     }

@@ -40,6 +40,9 @@ namespace IxtaLia
         {
             // log current method
             LogCOM("method: " + MethodBase.GetCurrentMethod().Name, "PROG");
+            // clear the last command's results so a failure or no wait leaves none
+            CoreVars.cmdReadOutput = "";
+            CoreVars.cmdReadExit = "";
             try
             {
                 ProcessStartInfo procStartInfo = new ProcessStartInfo("cmd.exe", "/c " + command)
@@ -49,7 +52,7 @@ namespace IxtaLia
                     CreateNoWindow = true,
                     WindowStyle = ProcessWindowStyle.Hidden
                 };
-                Process process = new Process();
+                using Process process = new Process();
                 process.StartInfo = procStartInfo;
                 process.Start();
                 CoreVars.cmdReadOutput = process.StandardOutput.ReadToEnd().Trim();
@@ -115,8 +118,16 @@ namespace IxtaLia
                 catch (Exception)
                 {
                     // no space or locked: drop the old log so logging can go on
-                    File.Delete(CoreVars.logFile);
-                    archivedLog = "could not archive, deleted";
+                    try
+                    {
+                        File.Delete(CoreVars.logFile);
+                        archivedLog = "could not archive, deleted";
+                    }
+                    catch (Exception)
+                    {
+                        // locked too: keep it and log on after it
+                        archivedLog = "could not archive, kept";
+                    }
                 }
             }
             // log current method
