@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 using System.Security;
 
-class IxtaLia_ProcessedByFody
+class ProcessedByFody
 {
     internal const string FodyVersion = "6.2.0.0";
     internal const string Costura = "4.1.0.0";
