@@ -107,18 +107,18 @@ namespace IxtaLia
 					if (GetAgentsResponse.IsSuccessStatusCode && APIResult.TotalRecords != "0")
 					{
 						// loop through each agent object and grab the values
-						foreach (var myVariable in APIResult.Result)
+						foreach (var myAgent in APIResult.Result)
 						{
 							try
 							{
-								DisplayName = myVariable.AgentName;
-								AgentGuid = myVariable.AgentId;
-								MachineGroup = myVariable.MachineGroup;
-								MachineGroupId = myVariable.MachineGroupId;
-								OrgId = myVariable.OrgId;
-								FirstCheckIn = myVariable.FirstCheckIn;
-								OSType = myVariable.OSType;
-								OSInfo = myVariable.OSInfo;
+								DisplayName = myAgent.AgentName;
+								AgentGuid = myAgent.AgentId;
+								MachineGroup = myAgent.MachineGroup;
+								MachineGroupId = myAgent.MachineGroupId;
+								OrgId = myAgent.OrgId;
+								FirstCheckIn = myAgent.FirstCheckIn;
+								OSType = myAgent.OSType;
+								OSInfo = myAgent.OSInfo;
 								LogCOM($"Page Number: {pageNumLoop}", "INFO");
 								LogCOM($"Result Number: {ResultNumber}", "NEW");
 								LogCOM($"DisplayName: {DisplayName}", "INFO");
@@ -133,7 +133,7 @@ namespace IxtaLia
 									}
 								}
 
-								ResultNumber = ResultNumber = ResultNumber + 1;
+								ResultNumber = ResultNumber + 1;
 							}
 							catch (Exception ioEx)
 							{
@@ -145,7 +145,7 @@ namespace IxtaLia
 					{
 						LogCOM("no results detected", "ERROR");
 					}						
-					pageNumLoop = pageNumLoop = pageNumLoop + 1;
+					pageNumLoop = pageNumLoop + 1;
 					// bump our skip numbers at the end so no need for the RemainderEntries check
 					skipNum = skipNum + agentPageCapacity;
 				}
@@ -204,7 +204,7 @@ namespace IxtaLia
 				// Serialize our data object
 				string dataAPIResult = Newtonsoft.Json.JsonConvert.SerializeObject(fieldsList, Newtonsoft.Json.Formatting.Indented);
 				// explicitly define a new data object
-				var content = new StringContent(dataAPIResult.ToString(), Encoding.UTF8, "application/json");
+				var content = new StringContent(dataAPIResult, Encoding.UTF8, "application/json");
 				// Explicitly pass this as json formatted
 				content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
 				
@@ -258,7 +258,7 @@ namespace IxtaLia
 					LogCOM("parsing of result count to integer failed. aborting process", "INFO");
 					ExitAPP();
 				}
-				if (agentCountInt > 100)
+				if (agentCountInt > agentPageCapacity)
 				{
 					LogCOM("more than 100 results. requires pagination factor", "INFO");
 					//if we have a integer remainder then we need an extra page

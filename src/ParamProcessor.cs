@@ -111,8 +111,7 @@ namespace IxtaLia
             CoreLibrary.LogCOM(" ", "RESULTX");
             CoreLibrary.LogCOM("no parameters available for the script. Please use:", "RESULTX");
             CoreLibrary.LogCOM(" ", "RESULTX");
-            string exeHelpReturn = "";
-            exeHelpReturn = AppDomain.CurrentDomain.FriendlyName + ".exe ";
+            string exeHelpReturn = AppDomain.CurrentDomain.FriendlyName + ".exe ";
             foreach (ParamBuilder.ParamStruct p in ParamVars.paramBuilder.LiveData)
             {
                 exeHelpReturn = exeHelpReturn + "-" + p.pramName + " [] ";

@@ -282,7 +282,7 @@ namespace IxtaLia
                 END;";
                 using ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
                 zaldatixQuery.SqlQuery(wholeQuery);
-                zaldatixQuery._cmd.Parameters.AddWithValue("@adminForLog", (object)AdminForLog ?? string.Empty);
+                zaldatixQuery._cmd.Parameters.AddWithValue("@adminForLog", AdminForLog ?? string.Empty);
                 zaldatixQuery.NonQueryEx();
             }
 
@@ -297,10 +297,10 @@ namespace IxtaLia
 								@partitionId=1";
                 using ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
                 zaldatixQuery.SqlQuery(wholeQuery);
-                zaldatixQuery._cmd.Parameters.AddWithValue("@newNameExec", (object)newNameExec ?? string.Empty);
-                zaldatixQuery._cmd.Parameters.AddWithValue("@agentGuidExec", (object)agentGuidExec ?? string.Empty);
-                zaldatixQuery._cmd.Parameters.AddWithValue("@newMachGroupExec", (object)newMachGroup ?? string.Empty);
-                zaldatixQuery._cmd.Parameters.AddWithValue("@newMachGroupNameExec", (object)newMachGroupName ?? string.Empty);
+                zaldatixQuery._cmd.Parameters.AddWithValue("@newNameExec", newNameExec ?? string.Empty);
+                zaldatixQuery._cmd.Parameters.AddWithValue("@agentGuidExec", agentGuidExec ?? string.Empty);
+                zaldatixQuery._cmd.Parameters.AddWithValue("@newMachGroupExec", newMachGroup ?? string.Empty);
+                zaldatixQuery._cmd.Parameters.AddWithValue("@newMachGroupNameExec", newMachGroupName ?? string.Empty);
                 zaldatixQuery.NonQueryEx();
             }
 
@@ -384,7 +384,7 @@ namespace IxtaLia
 
                 using ZaldatixDBConnectionLibrary myQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
                 myQuery.SqlQuery(wholeQuery);
-                myQuery._cmd.Parameters.AddWithValue("@ordIDFilter", (object)ordIDFilter ?? string.Empty);
+                myQuery._cmd.Parameters.AddWithValue("@ordIDFilter", ordIDFilter ?? string.Empty);
                 DataTable preFinalTable = myQuery.QueryEx();
                 List<sqlGetInfoReturn> queryReturnFinal = new List<sqlGetInfoReturn>();
 
@@ -439,9 +439,9 @@ namespace IxtaLia
                 }
                 using ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
                 zaldatixQuery.SqlQuery(wholeQuery);
-                zaldatixQuery._cmd.Parameters.AddWithValue("@orgNameValue", (object)orgName ?? string.Empty);
-                zaldatixQuery._cmd.Parameters.AddWithValue("@groupNameValue", (object)groupNameToBeMade ?? string.Empty);
-                zaldatixQuery._cmd.Parameters.AddWithValue("@appSessionIdValue", (object)appSessionId ?? string.Empty);
+                zaldatixQuery._cmd.Parameters.AddWithValue("@orgNameValue", orgName ?? string.Empty);
+                zaldatixQuery._cmd.Parameters.AddWithValue("@groupNameValue", groupNameToBeMade ?? string.Empty);
+                zaldatixQuery._cmd.Parameters.AddWithValue("@appSessionIdValue", appSessionId ?? string.Empty);
                 if (parentGroup != null)
                 {
                     zaldatixQuery._cmd.Parameters.AddWithValue("@parentNameValue", parentGroup);
@@ -490,10 +490,10 @@ namespace IxtaLia
                                     (@lastCheckinTime, @OrgID, @MachineGroupName, @MachineGroupID, @agentID);";
                     zaldatixQuery.SqlQuery(wholeQueryInsert);
                     zaldatixQuery._cmd.Parameters.AddWithValue("@lastCheckinTime", logToWrite.lastCheckinTime);
-                    zaldatixQuery._cmd.Parameters.AddWithValue("@OrgID", (object)logToWrite.OrgID ?? string.Empty);
-                    zaldatixQuery._cmd.Parameters.AddWithValue("@MachineGroupName", (object)logToWrite.MachineGroupName ?? string.Empty);
-                    zaldatixQuery._cmd.Parameters.AddWithValue("@MachineGroupID", (object)logToWrite.MachineGroupID ?? string.Empty);
-                    zaldatixQuery._cmd.Parameters.AddWithValue("@agentID", (object)logToWrite.AgentID ?? string.Empty);
+                    zaldatixQuery._cmd.Parameters.AddWithValue("@OrgID", logToWrite.OrgID ?? string.Empty);
+                    zaldatixQuery._cmd.Parameters.AddWithValue("@MachineGroupName", logToWrite.MachineGroupName ?? string.Empty);
+                    zaldatixQuery._cmd.Parameters.AddWithValue("@MachineGroupID", logToWrite.MachineGroupID ?? string.Empty);
+                    zaldatixQuery._cmd.Parameters.AddWithValue("@agentID", logToWrite.AgentID ?? string.Empty);
                     zaldatixQuery.NonQueryEx();
                 }
                 else //update entry
@@ -503,9 +503,9 @@ namespace IxtaLia
                                     WHERE agentID LIKE @agentID;";
                     zaldatixQuery.SqlQuery(wholeQueryInsert);
                     zaldatixQuery._cmd.Parameters.AddWithValue("@lastCheckinTime", logToWrite.lastCheckinTime);
-                    zaldatixQuery._cmd.Parameters.AddWithValue("@MachineGroupName", (object)logToWrite.MachineGroupName ?? string.Empty);
-                    zaldatixQuery._cmd.Parameters.AddWithValue("@MachineGroupID", (object)logToWrite.MachineGroupID ?? string.Empty);
-                    zaldatixQuery._cmd.Parameters.AddWithValue("@agentID", (object)logToWrite.AgentID ?? string.Empty);
+                    zaldatixQuery._cmd.Parameters.AddWithValue("@MachineGroupName", logToWrite.MachineGroupName ?? string.Empty);
+                    zaldatixQuery._cmd.Parameters.AddWithValue("@MachineGroupID", logToWrite.MachineGroupID ?? string.Empty);
+                    zaldatixQuery._cmd.Parameters.AddWithValue("@agentID", logToWrite.AgentID ?? string.Empty);
                     zaldatixQuery.NonQueryEx();
                 }
             }
@@ -527,7 +527,7 @@ namespace IxtaLia
                                           FROM [ksubscribers].[dbo].[BRALELINOosMachineMoveLog]
                                           WHERE agentID LIKE @agentID";
                 zaldatixQuery.SqlQuery(wholeQuery);
-                zaldatixQuery._cmd.Parameters.AddWithValue("@agentID", (object)agentID ?? string.Empty);
+                zaldatixQuery._cmd.Parameters.AddWithValue("@agentID", agentID ?? string.Empty);
                 DataTable preFinalTable = zaldatixQuery.QueryEx();
 
                 foreach (DataRow dr in preFinalTable.Rows)
@@ -540,8 +540,6 @@ namespace IxtaLia
 
             public static void RemoveSQLLog(string agentID)
             {
-                List<sqlLogObject> logShadowCopies = new List<sqlLogObject>();
-
                 using ZaldatixDBConnectionLibrary zaldatixQuery = new ZaldatixDBConnectionLibrary(SqlKaseyaVars.DBUser, SqlKaseyaVars.DBPass, SqlKaseyaVars.sqlServer, SqlKaseyaVars.DBname);
 
                 string wholeQuery = @"
@@ -549,7 +547,7 @@ namespace IxtaLia
                                            [ksubscribers].[dbo].[BRALELINOosMachineMoveLog]
                                            WHERE agentID LIKE @agentID";
                 zaldatixQuery.SqlQuery(wholeQuery);
-                zaldatixQuery._cmd.Parameters.AddWithValue("@agentID", (object)agentID ?? string.Empty);
+                zaldatixQuery._cmd.Parameters.AddWithValue("@agentID", agentID ?? string.Empty);
 
                 zaldatixQuery.NonQueryEx();
             }
